@@ -274,6 +274,8 @@ namespace ManagedReportingWrapper
 					FileStream fs = new FileStream(m_strPDF, FileMode.Create);
 					fs.Write(PDFBytes, 0, PDFBytes.Length);
 					fs.Close();
+					m_iRenderingFinished = 1;
+					return;
 				}
 				catch (FileNotFoundException exFileNotFound) {
 					NotifyWrapper(exFileNotFound.ToString(), NetTroubleID.NetIOFile);
@@ -395,7 +397,7 @@ namespace ManagedReportingWrapper
             // increment before the check
 			m_iCurrentPage++;
 			
-			int nF = Math.Min(m_iLastPage, m_lMemStreams.Count);
+			int nF = Math.Min(m_iLastPage + 1, m_lMemStreams.Count);
 			ev.HasMorePages = (m_iCurrentPage < ((m_iLastPage >= 0) ? nF : m_lMemStreams.Count));
 
 			// currently, no pagination here; useful e.g. for the old CI report to produce
@@ -455,7 +457,7 @@ namespace ManagedReportingWrapper
 				m_strCaption = DocCaption;
 				m_strPrinterName = PrintDevice;
 				m_arrDeviceMode = (byte[])arrDevMode;
-				m_iCurrentPage = nFirstPage;
+				m_iCurrentPage = Math.Max(nFirstPage, 0);
 				m_iLastPage = nLastPage;
 			}
 			Thread tPrint = new Thread(ThreadPrintEMF);
@@ -473,12 +475,12 @@ namespace ManagedReportingWrapper
 		/// </returns>
 		public int AsyncPrintingFinished() {
 			if (m_iCurrentPage >= 0) {
-				return 0;
+				return -1;
 			}
 			if (m_iCurrentPage == int.MinValue) {
 				return 1;
 			}
-			return m_iCurrentPage;
+			return 0;
 		}
 
 		/// <summary>
