@@ -88,7 +88,7 @@ namespace Microsoft.Reporting.WinForms
 		}
 
 		private ReportDataSource FindDataSource(string name) {
-			return DataSources.FirstOrDefault(rds => rds != null && rds.Name == name);
+			return DataSources.FirstOrDefault(rds => rds.Name == name);
 		}
 
 		private static LocalProcessingException NotReady(string why) {
