@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Linq;
 using System.IO;
 using System.Windows.Forms;
-using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
 using Microsoft.Reporting.WinForms;

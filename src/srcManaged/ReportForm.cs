@@ -7,7 +7,6 @@ using System.Linq;
 using System.IO;
 using System.Windows.Forms;
 using System.Threading;
-using System.Windows.Forms;
 using System.Drawing;
 using System.Drawing.Imaging;
 using Microsoft.Reporting.WinForms;
