@@ -292,7 +292,7 @@ namespace ManagedReportingWrapper
 			IntPtr pHost = new IntPtr(iHwnd);
 			Rectangle rClient = new Rectangle();
 			WinApi.GetClientRect(pHost, ref rClient);
-			IntPtr pPrevParent = WinApi.SetParent(cfReportForm.Handle, pHost);
+			WinApi.SetParent(cfReportForm.Handle, pHost);
 			WinApi.MoveWindow(cfReportForm.Handle, 0, 0, rClient.Width, rClient.Height, true);
 			return true;
         }

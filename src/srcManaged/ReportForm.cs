@@ -221,7 +221,6 @@ namespace ManagedReportingWrapper
 				// nope, fail
 				return;
 			}
-			Int32 iTable = Int32.Parse(dt.TableName);
 
 			// could generate setters of any explicitly typed
 			// parameter list but needs CodeGen
@@ -259,7 +258,7 @@ namespace ManagedReportingWrapper
 				}
 				catch (LocalProcessingException ex) {
 					NotifyWrapper(ex.ToString(), NetTroubleID.NetProcessing);
-					NotifyWrapper((ex.InnerException).ToString(), NetTroubleID.NetProcessing);
+					NotifyWrapper(ex.InnerException.ToString(), NetTroubleID.NetProcessing);
 					m_iRenderingFinished = 0;
 					return;
 				}
@@ -335,11 +334,11 @@ namespace ManagedReportingWrapper
 				m_lMemStreams = new List<MemoryStream>();
 				try {
 					Warning[] warnings;
-					m_lr.Render("Image", sDeviceInfoEMF, ((CreateStreamCallback)(this.CreateMemStream)), out warnings);
+					m_lr.Render("Image", sDeviceInfoEMF, CreateMemStream, out warnings);
 				}
 				catch (LocalProcessingException ex) {
 					NotifyWrapper(ex.ToString(), NetTroubleID.NetProcessing);
-					NotifyWrapper((ex.InnerException).ToString(), NetTroubleID.NetProcessing);
+					NotifyWrapper(ex.InnerException.ToString(), NetTroubleID.NetProcessing);
 				}
 				catch (Exception exNet) {
 					NotifyWrapper(exNet.ToString(), NetTroubleID.NetSystem);
@@ -490,7 +489,7 @@ namespace ManagedReportingWrapper
 		public object FetchPageEMF(uint uPageIndex) {
 			byte[] result = null;
 
-			if ((long)uPageIndex < m_lMemStreams.Count) {
+			if (uPageIndex < m_lMemStreams.Count) {
 				MemoryStream ms = m_lMemStreams[(int)uPageIndex];
 				int nBytes = (int)ms.Length;
 				result = new byte[nBytes];
@@ -536,7 +535,7 @@ namespace ManagedReportingWrapper
 			}
 			catch (LocalProcessingException exProcessing) {
 				NotifyWrapper(exProcessing.ToString(), NetTroubleID.NetProcessing);
-				NotifyWrapper((exProcessing.InnerException).ToString(), NetTroubleID.NetProcessing);
+				NotifyWrapper(exProcessing.InnerException.ToString(), NetTroubleID.NetProcessing);
 			}
 			catch (Exception exNet) {
 				NotifyWrapper(exNet.ToString(), NetTroubleID.NetSystem);
