@@ -169,9 +169,9 @@ namespace ManagedReportingWrapper
 		/// Interaction with model part; called from wrapper when report is finished.
 		/// </summary>
 		public void RefreshReportView() {
-			bool isReadyForProcessing = false;
+			bool isReadyForRendering = false;
 			try {
-				isReadyForProcessing = m_lr.IsReadyForRendering;
+				isReadyForRendering = m_lr.IsReadyForRendering;
             }
 			catch (System.FormatException eFormat) {
 				NotifyWrapper(eFormat.ToString(), NetTroubleID.NetFormat);
@@ -182,7 +182,7 @@ namespace ManagedReportingWrapper
 				return;
 			}
 
-			if (isReadyForProcessing) {
+			if (isReadyForRendering) {
 				m_reportViewer1.RefreshReport();
             }
             else {
@@ -370,7 +370,7 @@ namespace ManagedReportingWrapper
 		/// Realize the actual printing. Called for each page to be printed.
 		/// </summary>
 		private void PrintOneEMF(object sender, PrintPageEventArgs ev) {
-			Metafile m = new Metafile(m_lMemStreams[m_iCurrentPage]);
+			Metafile mfPage = new Metafile(m_lMemStreams[m_iCurrentPage]);
 
 			// NOTE
 			// Follow http://msdn.microsoft.com/en-us/library/ms996492.aspx#desktopchapt05_topic38:
@@ -387,7 +387,7 @@ namespace ManagedReportingWrapper
 					ev.PageBounds.Height
 				);
 			ev.Graphics.FillRectangle(Brushes.White, rRenderArea);
-			ev.Graphics.DrawImage(m, rRenderArea);
+			ev.Graphics.DrawImage(mfPage, rRenderArea);
 			// The HardMargin values are zero on a real
 			// printer but we want pixel borders that are smaller than those given and we
 			// want to have them at the correct side instead of the given gutter side.
@@ -395,8 +395,8 @@ namespace ManagedReportingWrapper
             // increment before the check
 			m_iCurrentPage++;
 			
-			int nF = Math.Min(m_iLastPage + 1, m_lMemStreams.Count);
-			ev.HasMorePages = (m_iCurrentPage < ((m_iLastPage >= 0) ? nF : m_lMemStreams.Count));
+			int nEndPage = Math.Min(m_iLastPage + 1, m_lMemStreams.Count);
+			ev.HasMorePages = (m_iCurrentPage < ((m_iLastPage >= 0) ? nEndPage : m_lMemStreams.Count));
 
 			// currently, no pagination here; useful e.g. for the old CI report to produce
 			// several pages when having more table entries than fit on one page
@@ -545,44 +545,44 @@ namespace ManagedReportingWrapper
                 return;
             }
 
-			List<String> lDataTables = new List<String>(lDataSets);
-			ArrayList alMissingTables = new ArrayList();
+			List<String> lDataSetsWithoutTable = new List<String>(lDataSets);
+			ArrayList alTablesWithoutDataSet = new ArrayList();
 
             foreach (String sTableName in m_mapDataTables.Keys) {
-				if (!lDataTables.Remove(sTableName)) {
-                    alMissingTables.Add(sTableName);
+				if (!lDataSetsWithoutTable.Remove(sTableName)) {
+                    alTablesWithoutDataSet.Add(sTableName);
 				}
             }
 
-			if (lDataTables.Count() > 0) {
+			if (lDataSetsWithoutTable.Count() > 0) {
 				string sNotify = "DataTable missing for DataSet:";
 				sNotify += Environment.NewLine;
 				sNotify += "<";
-				bool bFirst = false;
-				foreach (String sTable in lDataTables) {
-					if (bFirst) {
+				bool bAfterFirst = false;
+				foreach (String sTable in lDataSetsWithoutTable) {
+					if (bAfterFirst) {
 						sNotify += ", <";
                     }
 					sNotify += sTable;
 					sNotify += ">";
-					bFirst = true;
+					bAfterFirst = true;
 				}
 
 				NotifyWrapper(sNotify, NetTroubleID.NetDefinition);
             }
 
-			if (alMissingTables.Count > 0) {
+			if (alTablesWithoutDataSet.Count > 0) {
 				string sNotify = "DataSet not used for DataTable:";
 				sNotify += Environment.NewLine;
 				sNotify += "<";
-				bool bFirst = false;
-				foreach (Object oTable in alMissingTables) {
-					if (bFirst) {
+				bool bAfterFirst = false;
+				foreach (Object oTable in alTablesWithoutDataSet) {
+					if (bAfterFirst) {
 						sNotify += ", <";
                     }
 					sNotify += oTable;
 					sNotify += ">";
-					bFirst = true;
+					bAfterFirst = true;
 				}
 
 				NotifyWrapper(sNotify, NetTroubleID.NetDefinition);
